@@ -47,8 +47,8 @@ public class GameManagerScript : MonoBehaviour
     public GridListener grid = null;
 
     public GameObject minion = null;
-    public List<GameObject> minions;
-    public Queue<MinionDefinition> minionDefs;
+    public List<GameObject> minions = new List<GameObject>();
+    public Queue<MinionDefinition> minionDefs = new Queue<MinionDefinition>();
     public float sendDelay = 0.3f;
     public bool sendMinions = false;
     public float lastSendTime = 0;
@@ -232,7 +232,7 @@ public class GameManagerScript : MonoBehaviour
         {
             loseGame();
         }
-        else if (minions.Count == 0)
+        else if (minions.Count == 0 && minionDefs.Count == 0)
         {
             waveCleared();
         }
@@ -450,9 +450,9 @@ public class GameManagerScript : MonoBehaviour
             for (int j = 0; j < waveCounter[wave, i]; j++)
             {
                 MinionDefinition def = new MinionDefinition();
-                // The int form of Random.Range leaves out the upper bound, so the last path in the
-                // list is never picked, and a list of one path makes this Range(0, 0).
-                def.selected_path = path[Random.Range(0, path.Count - 1)];
+                // The int form of Random.Range leaves out the upper bound, so every path in the
+                // list can be picked.
+                def.selected_path = path[Random.Range(0, path.Count)];
                 def.type = (MinionScript.MinionType)i;
 
                 minionDefs.Enqueue(def);

@@ -14,6 +14,12 @@ public class ProjectileScript : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
+		// A target destroyed before the projectile arrived leaves nothing to hit.
+		if (target == null) {
+			Destroy (gameObject);
+			return;
+		}
+
 		float singleStep = speed * Time.deltaTime * GameManagerScript.instance.baseTime;
 		transform.position = Vector3.MoveTowards (transform.position, target.transform.position, singleStep);
 
