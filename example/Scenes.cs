@@ -123,10 +123,11 @@ public static class Scenes
     public static bool click(string name)
     {
         GameObject target = Host.Find(name);
-        if (target != null)
+        bool shows = target != null;
+        if (shows)
             Host.Click(target, Input.mousePosition);
         Host.Frame(frameTime);
-        return target != null;
+        return shows;
     }
 
     /// <summary>A click on the field at that cell: the tower standing there, else the grid.</summary>

@@ -34,14 +34,11 @@ namespace UnityStandIn
         /// <summary>Takes an object out of the scene to serve as a prefab for Instantiate.</summary>
         public static void MakePrefab(GameObject go) { roots.Remove(go); }
 
-        /// <summary>The active object of that name in the scene, or null.</summary>
-        public static GameObject Find(string name)
-        {
-            foreach (GameObject go in all())
-                if (go.name == name)
-                    return go;
-            return null;
-        }
+        /// <summary>The active objects of that name in the scene.</summary>
+        public static List<GameObject> FindAll(string name) { return all().FindAll(go => go.name == name); }
+
+        /// <summary>The first active object of that name in the scene, or null.</summary>
+        public static GameObject Find(string name) { return FindAll(name).Find(go => true); }
 
         /// <summary>A click on the object with the mouse at that screen point.</summary>
         public static void Click(GameObject target, Vector3 mousePosition)
