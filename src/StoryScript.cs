@@ -68,7 +68,7 @@ public class StoryScript : MonoBehaviour
 		pop0.Add (e5);
 
 		PopUpElement e6 = new PopUpElement();
-		e6.text = "You must prevent Chtulhus creatures from reaching our sandcastle. If they do, they will launch themselves at it, damaging it in the process. If the castle is destroyed, the Tiki Mask is lost.";
+		e6.text = "Cthulhus hordes are made up of many different creatures. Know your enemies:";
 		pop0.Add (e6);
 
 		PopUpElement e7 = new PopUpElement();
