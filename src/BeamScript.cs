@@ -45,6 +45,6 @@ public class BeamScript : MonoBehaviour
 
         // Applied every frame while the beam holds, so the slow keeps being renewed instead of
         // hitting once.
-        target.GetComponent<MinionScript>().hitSlow((GameManagerScript.TowerType)origin.towerType);
+        target.GetComponent<MinionScript>().hitSlow(origin.towerType);
     }
 }

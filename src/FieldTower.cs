@@ -100,7 +100,7 @@ public class FieldTower : MonoBehaviour
                             if (minion.transform.position.x < transform.position.x + (1.5f))
                                 if (minion.transform.position.y > transform.position.y - (1.5f))
                                     if (minion.transform.position.y < transform.position.y + (1.5f))
-                                        minion.GetComponent<MinionScript>().hitAOE((GameManagerScript.TowerType)towerType);
+                                        minion.GetComponent<MinionScript>().hitAOE(towerType);
                     }
 
                     GameManagerScript.instance.towerSounds[(int)towerType].Play();
